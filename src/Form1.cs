@@ -302,7 +302,7 @@ else
 
     private void Form1_KeyDown(object sender, KeyEventArgs e)
     {
-      String keycode=e.KeyCode.ToString();
+      String keycode=e.KeyData.ToString();
 
       switch(keycode)
       {

@@ -47,6 +47,15 @@ namespace Scriptonit.Tests
             return dir + "/";
         }
 
+        // A page that appends each call from the host to cb.txt in the project.
+        public const string CallbackPage = "<script>function Scriptonit__Callback(m, d) { window.external.file.append(window.external.projectPath() + 'cb.txt', m + '=' + d + '\\n'); }</script>";
+
+        // Raises a control's event through its On... method, so the form's own wiring handles it.
+        public static void Raise(Control control, string method, EventArgs e)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+        }
+
         public static Form1 StartProject(string appDir)
         {
             return Start("akira_2bd27231fa28", Path.GetDirectoryName(appDir.TrimEnd('/')));

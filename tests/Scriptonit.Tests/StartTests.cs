@@ -11,6 +11,7 @@ namespace Scriptonit.Tests
         {
             var form = Host.Start();
             Assert.Equal("Welcome to Scriptonit!", form.Text);
+            Assert.Contains("akira_2bd27231fa28", form.wb.DocumentText);
             form.Close();
         }
 

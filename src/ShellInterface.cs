@@ -54,6 +54,10 @@ namespace Scriptonit
             {
                 // process already exited
             }
+            catch (InvalidOperationException)
+            {
+                // process exited between the lookup and the kill
+            }
         }
 
         public bool stop(int timeout = 5000) {

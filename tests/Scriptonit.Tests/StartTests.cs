@@ -57,8 +57,7 @@ namespace Scriptonit.Tests
             form.Close();
 
             form = Host.StartProject(app);
-            Assert.Equal(640, form.Width);
-            Assert.Equal(480, form.Height);
+            Assert.True(Host.Pump(() => form.Width == 640 && form.Height == 480));
             form.Close();
         }
     }

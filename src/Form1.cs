@@ -133,7 +133,7 @@ else
   string precompiledHtmlFile=path+"start.precompiled.html";
   precompile(htmlFile,precompiledHtmlFile);
   
-  appform.fileSystemWatcher1.Path = path ;
+  appform.fileSystemWatcher1.Path = path.TrimEnd('\\', '/') ;
   Tools.loadOptionsFrom(path+"options.txt");
   appform.applyStartupOptions();
   projectLoaded = true;

@@ -601,8 +601,8 @@ private void wb_PreviewKeyDown_1(object sender, PreviewKeyDownEventArgs e)
         }
 
         /// <summary>
-        /// Only URLs that start with the exe folder's URI (case-insensitive) may load; every other
-        /// navigation is cancelled.
+        /// Only URLs that start with the exe folder's or the project folder's URI (case-insensitive)
+        /// may load; every other navigation is cancelled.
         /// </summary>
         private void wb_Navigating(object sender, WebBrowserNavigatingEventArgs e)
         {
@@ -611,6 +611,8 @@ string thisPath=new System.Uri(Tools.exePath()).AbsoluteUri;
 string thisPathl=url.ToLower();
 thisPath=thisPath.ToLower();
 if (thisPathl.StartsWith(thisPath))
+{return;}
+if (sciProjectPath!="" && thisPathl.StartsWith(new System.Uri(sciProjectPath).AbsoluteUri.ToLower()))
 {return;}
 e.Cancel = true;
         }
@@ -746,8 +748,9 @@ private void wb_DocumentCompleted(object sender, WebBrowserDocumentCompletedEven
 
       System.Text.StringBuilder localBuffer=new System.Text.StringBuilder();
       // Swap the shared buffer for a fresh empty one, so text appended by the output thread after
-      // this point goes into the new buffer while this tick drains the old one.
-      outputBuffer = System.Threading.Interlocked.Exchange (ref localBuffer, outputBuffer) ;
+      // this point goes into the new buffer while this tick drains the old one. The lock waits for
+      // an append that has already taken the old buffer.
+      lock (lockShellRun) { outputBuffer = System.Threading.Interlocked.Exchange (ref localBuffer, outputBuffer) ; }
 
 
       
@@ -845,7 +848,7 @@ receivedBytes=0;
            {
            string got = e.Data;
            if (!string.IsNullOrEmpty(got))
-             {  outputBuffer.Append(got+"\r\n");
+             {  lock (lockShellRun) { outputBuffer.Append(got+"\r\n"); }
                 receivedBytes+=got.Length+2;
              }
               } // temporary function
@@ -868,6 +871,7 @@ receivedBytes=0;
       shellProcess.Start();
 
       shellProcess.BeginOutputReadLine();
+      shellProcess.BeginErrorReadLine();
       debugNote("Shell process started");
       return true;
 
@@ -914,9 +918,11 @@ if (checkSuspicious) {Tools.alert(shellProcess.StartInfo.Arguments);}
       signalEndOfProcess=false;
       capturedText="";
       shellProcess.Start();
+      shellProcess.BeginErrorReadLine();
       
       string foundOutgoing = shellProcess.StandardOutput.ReadToEnd();
       shellProcess.WaitForExit();
+      shellProcess.Dispose();
       commandRunning=false;
       return foundOutgoing;
   }

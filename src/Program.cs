@@ -215,6 +215,7 @@ namespace Scriptonit
             proc.StartInfo.Arguments = " /c call \"" + file + "\" \"" + lessFileName + "\" 2>&1 > nul:";
 
             proc.Start();
+            proc.Dispose();
             // True means the compile was started, not that it finished.
             return true;
         }

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Scriptonit.Tests
@@ -32,6 +33,14 @@ namespace Scriptonit.Tests
             Assert.Equal(2, shell.argc());
             Assert.Equal(Path.GetDirectoryName(app.TrimEnd('/')), shell.argv(1));
             Assert.Equal("", shell.argv(2));
+
+            // Much output on standard error must not block the command.
+            const string noisy = "head -c 100000 /dev/zero >&2; echo done";
+            Assert.True(shell.capture(noisy));
+            Assert.True(Host.Pump(() => shell.cmdState == 0));
+            var task = Task.Run(() => shell.shortCommand(noisy));
+            Assert.True(task.Wait(10000));
+            Assert.Equal("done\n", task.Result);
             form.Close();
         }
 

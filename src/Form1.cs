@@ -433,17 +433,17 @@ public void setBorderStyle(string x)
   // "fixedsingle" falls back to Sizable.
   x=x.Substring(0,1).ToUpper()+x.Substring(1);
 
-FormBorderStyle out_=FormBorderStyle.None;
-    out_=FormBorderStyle.Sizable;
+FormBorderStyle style=FormBorderStyle.None;
+    style=FormBorderStyle.Sizable;
   try
   {
-    out_=(FormBorderStyle) Enum.Parse(typeof(FormBorderStyle), x);
+    style=(FormBorderStyle) Enum.Parse(typeof(FormBorderStyle), x);
   } 
   catch(Exception) 
   { 
-          out_=FormBorderStyle.Sizable;
+          style=FormBorderStyle.Sizable;
   }
-      FormBorderStyle=out_;
+      FormBorderStyle=style;
 } // public void setBorderStyle
 
      void setWindowConstraintsByString(string minOrMax, string s)
@@ -608,11 +608,11 @@ private void wb_PreviewKeyDown_1(object sender, PreviewKeyDownEventArgs e)
         {
 string url=e.Url.AbsoluteUri;
 string thisPath=new System.Uri(Tools.exePath()).AbsoluteUri;
-string thisPathl=url.ToLower();
+string urlLower=url.ToLower();
 thisPath=thisPath.ToLower();
-if (thisPathl.StartsWith(thisPath))
+if (urlLower.StartsWith(thisPath))
 {return;}
-if (sciProjectPath!="" && thisPathl.StartsWith(new System.Uri(sciProjectPath).AbsoluteUri.ToLower()))
+if (sciProjectPath!="" && urlLower.StartsWith(new System.Uri(sciProjectPath).AbsoluteUri.ToLower()))
 {return;}
 e.Cancel = true;
         }

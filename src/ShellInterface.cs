@@ -27,9 +27,9 @@ namespace Scriptonit
         public bool capture(string commandLine)
         {
             if (cmdState>0) { return false; }// not ready
-            cmdState = 1;              // caring
+            cmdState = 1;              // starting
             if (!appform.RunShellCommand(commandLine)) { cmdState = 0; return false; }
-            cmdState = 2;              // calling
+            cmdState = 2;              // running
             return true;
         }
 
@@ -75,7 +75,7 @@ namespace Scriptonit
 
         public string shortCommand(string commandLine) {
             if (cmdState > 0) { return ""; }// not ready
-            cmdState = 1;              // caring
+            cmdState = 1;              // starting
             string ans = appform.RunShortShellCommand(commandLine);
             cmdState = 0;
             return ans;

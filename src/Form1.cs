@@ -433,8 +433,7 @@ public void setBorderStyle(string x)
   // "fixedsingle" falls back to Sizable.
   x=x.Substring(0,1).ToUpper()+x.Substring(1);
 
-FormBorderStyle style=FormBorderStyle.None;
-    style=FormBorderStyle.Sizable;
+FormBorderStyle style=FormBorderStyle.Sizable;
   try
   {
     style=(FormBorderStyle) Enum.Parse(typeof(FormBorderStyle), x);
@@ -911,9 +910,7 @@ string localComSpec=Environment.GetEnvironmentVariable("comspec");
 
 
 
-bool checkSuspicious=false;
-if (shellProcess.StartInfo.Arguments.Contains("lame.")) {checkSuspicious=true;}
-if (checkSuspicious) {Tools.alert(shellProcess.StartInfo.Arguments);}
+if (shellProcess.StartInfo.Arguments.Contains("lame.")) {Tools.alert(shellProcess.StartInfo.Arguments);}
 
       signalEndOfProcess=false;
       capturedText="";

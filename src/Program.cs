@@ -66,7 +66,7 @@ namespace Scriptonit
             DateTime dt = DateTime.Now;
             // Milliseconds are not zero-padded, so 5 ms and 50 ms append "5" and "50", and the
             // result is not fixed-width.
-            return ""+dt.ToUniversalTime().ToString() + dt.Millisecond.ToString();
+            return dt.ToUniversalTime().ToString() + dt.Millisecond.ToString();
         }
 
         // escape & and < for HTML
